@@ -9,12 +9,14 @@ command -v mono >/dev/null || need+=(mono-devel libmono-system-windows-forms4.0-
 command -v xvfb-run >/dev/null || need+=(xvfb xauth)
 command -v socat >/dev/null || need+=(socat)
 command -v ip >/dev/null || need+=(iproute2)
+command -v gcc >/dev/null || need+=(gcc libc6-dev)
 if ((${#need[@]})); then
   apt-get update -qq
   DEBIAN_FRONTEND=noninteractive apt-get install -y -qq "${need[@]}" >/dev/null
 fi
+gcc -shared -fPIC -o stubs/serial/modemshim.so stubs/serial/modemshim.c -ldl
 dotnet build
 trap 'bash stubs/netns.sh down' EXIT
 bash stubs/netns.sh up
-ip netns exec rfid-tool env \
+ip netns exec rfid-tool env LD_PRELOAD="$PWD/stubs/serial/modemshim.so" \
   xvfb-run -a dotnet test --no-build "$@"
