@@ -34,7 +34,7 @@ namespace TcpTestNet471
         {
             if (richTextBox1.InvokeRequired)
             {
-                richTextBox1.Invoke(new Action<string>(AddMessage), $"{DateTime.Now:dd.MM.yyyy HH:mm:ss:fff} : {message} \r\n");
+                richTextBox1.Invoke(new Action<string>(AddMessage), message);
 
             }
             else
@@ -283,8 +283,9 @@ namespace TcpTestNet471
 
                 BtnStatus(true);
                 // The thread argument is passed, but the loop works on the tcpClient and stream
-                // fields.
-                Thread thread = new Thread(new ParameterizedThreadStart(ReadResponse2));
+                // fields. Bağlantıyı Kapat closes the stream under the loop; the ObjectDisposedException
+                // that follows ends the thread.
+                Thread thread = new Thread(a => { try { ReadResponse2(a); } catch (ObjectDisposedException) { } });
                 thread.Start(tcpClient);
                 AddMessage(string.Format("Connected to: {0}-{1}:{2}\r\n", comCihazTip.Text, txtIpAddress.Text, port));
                 btnBaglan.Text = "Bağlantıyı Kapat";
@@ -818,11 +819,12 @@ namespace TcpTestNet471
             tcpClient.Client.Send(buffer);
 
             // The wait is given in microseconds: 3,000,000 is 3 s. Receive takes up to 32 bytes
-            // straight from the socket.
+            // straight from the socket, and they are logged.
             if (tcpClient.Client.Poll(3000000, SelectMode.SelectRead))
             {
                 byte[] dataBuffer = new byte[32];
                 int bytesRead = tcpClient.Client.Receive(dataBuffer);
+                AddMessage(Encoding.ASCII.GetString(dataBuffer, 0, bytesRead));
             }
 
             StringBuilder stringBuilder = new StringBuilder();
