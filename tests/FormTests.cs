@@ -11,15 +11,24 @@ using Xunit;
 
 namespace RfidTools.Tests
 {
-    // Form1 as Program runs it: shown, with the message loop's synchronization context, pumped here.
+    // Form1 as Program runs it: shown, its awaits resuming on its own thread, pumped here. (Mono's
+    // WindowsFormsSynchronizationContext stays bound to the first thread that made one, and xunit
+    // may run each test on another thread, so the context posts through the form itself.)
     public abstract class FormTestBase : IDisposable
     {
         protected readonly Form1 form;
 
+        sealed class FormContext : SynchronizationContext
+        {
+            readonly Control control;
+            public FormContext(Control control) { this.control = control; }
+            public override void Post(SendOrPostCallback d, object state) => control.BeginInvoke(d, state);
+        }
+
         protected FormTestBase()
         {
-            SynchronizationContext.SetSynchronizationContext(new WindowsFormsSynchronizationContext());
             form = new Form1();
+            SynchronizationContext.SetSynchronizationContext(new FormContext(form));
             form.Show();
             Application.DoEvents();
         }
@@ -84,6 +93,192 @@ namespace RfidTools.Tests
             Find<ComboBox>("txtIpAddress").Text = "";
             list.SelectedItem = "127.0.0.1 / TestReader";
             Assert.Equal("127.0.0.1", Find<ComboBox>("txtIpAddress").Text);
+        }
+    }
+}
+
+namespace RfidTools.Tests
+{
+    using System.Diagnostics;
+    using System.IO;
+    using System.Net.Sockets;
+    using System.Text;
+    using System.Threading.Tasks;
+
+    // Form1 connected over TCP to a reader peer on 127.0.0.1:55555.
+    public class FormTcpTests : FormTestBase
+    {
+        readonly TcpListener listener = new TcpListener(IPAddress.Loopback, 55555);
+        TcpClient peer;
+
+        void Connect()
+        {
+            listener.Start();
+            Find<ComboBox>("txtIpAddress").Text = "127.0.0.1";
+            Click("btnBaglan");
+            peer = listener.AcceptTcpClient();
+            Assert.Equal(new byte[] { 0x99 }, Receive(1));
+        }
+
+        byte[] Receive(int count)
+        {
+            PumpUntil(() => peer.Available >= count);
+            var data = new byte[count];
+            Assert.Equal(count, peer.GetStream().Read(data, 0, count));
+            return data;
+        }
+
+        [Fact]
+        public void ConnectLogsReaderTextOnceAndCloses()
+        {
+            Connect();
+            peer.GetStream().Write(Encoding.ASCII.GetBytes("PUSHED99"), 0, 8);
+            PumpUntil(() => Log.Contains("PUSHED99"));
+            Application.DoEvents();
+            Assert.Matches(@"^[\d.]+ [\d:]+ : PUSHED99\s*$", Log.Split('\n').Single(line => line.Contains("PUSHED99")));
+
+            Click("btnBaglan");
+            Assert.Equal("Bağlan", Find<Button>("btnBaglan").Text);
+            peer.ReceiveTimeout = 3000;
+            Assert.Equal(0, peer.GetStream().Read(new byte[1], 0, 1));
+
+            Click("btnRoleCek");
+            Assert.Contains("Write atlandı: bağlantı yok", Log);
+        }
+
+        [Fact]
+        public void HandshakeSendsAtOnceAndEveryInterval()
+        {
+            Find<TextBox>("txtOtoSorguSuresi").Text = "300";
+            Connect();
+            Assert.Equal("1", Find<Label>("lblTimerCount").Text);
+            Assert.Equal(new byte[] { 0x99 }, Receive(1));
+            Assert.Equal("2", Find<Label>("lblTimerCount").Text);
+            Click("btnBaglan");
+        }
+
+        [Fact]
+        public void CommandButtonsSendTheirBytes()
+        {
+            Connect();
+            Find<TextBox>("txtSesSayisi").Text = "3";
+            Click("btnSesCal");
+            Assert.Equal(new byte[] { 113, 3 }, Receive(2));
+            Click("btnRoleCek");
+            Click("btnRoleBirak");
+            Assert.Equal(new byte[] { 64, 65 }, Receive(2));
+            Click("btnQrModeOn");
+            Click("btnQrModeOff");
+            Assert.Equal(new byte[] { 0x90, 1, 0x90, 0 }, Receive(4));
+            Click("btnBaglan");
+        }
+
+        [Fact]
+        public void RelayPulseRepeatsUntilStopped()
+        {
+            Connect();
+            Find<TextBox>("txtRoleTekrar").Text = "1";
+            Click("btnRoleCekBirak");
+            Assert.Equal(new byte[] { 66, 244, 1 }, Receive(3));
+            Assert.Equal("1", Find<Label>("txtRoleTekrarSayisi").Text);
+            Assert.Equal(new byte[] { 66, 244, 1 }, Receive(3));
+            Assert.Equal("2", Find<Label>("txtRoleTekrarSayisi").Text);
+            Click("btnStop");
+            var end = DateTime.UtcNow.AddMilliseconds(1800);
+            while (DateTime.UtcNow < end) { Application.DoEvents(); Thread.Sleep(20); }
+            Assert.Equal(0, peer.Available);
+            Click("btnBaglan");
+        }
+
+        [Fact]
+        public void CardReadSendsRequestAndLogsReply()
+        {
+            Connect();
+            var reader = Task.Run(() =>
+            {
+                var request = new byte[1];
+                peer.GetStream().Read(request, 0, 1);
+                peer.GetStream().Write(Encoding.ASCII.GetBytes("CARD1234"), 0, 8);
+                return request[0];
+            });
+            Click("btnKartOku");
+            Assert.Equal(80, reader.Result);
+            PumpUntil(() => Log.Contains("CARD1234"));
+            Click("btnBaglan");
+        }
+
+        public override void Dispose()
+        {
+            peer?.Close();
+            listener.Stop();
+            base.Dispose();
+        }
+    }
+
+    public class FormSerialAndUdpTests : FormTestBase
+    {
+        [Fact]
+        public void DeviceTypeRebuildsVersionList()
+        {
+            var type = Find<ComboBox>("comCihazTip");
+            var version = Find<ComboBox>("comCihazVersion");
+            type.SelectedItem = "Kart";
+            Assert.Equal(new[] { "KartRaltevexV1", "KartV3", "KartRaltevexV24", "KartRaltevexV2", "KartRaltevexV2sorgusuz" },
+                version.Items.Cast<string>());
+            type.SelectedItem = "Karekod";
+            Assert.Equal(new[] { "CRLF", "V2" }, version.Items.Cast<string>());
+        }
+
+        [Fact]
+        public void CardV24OverSerialWritesRelayPull()
+        {
+            string dir = Path.Combine(Path.GetTempPath(), "rfid-pty-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(dir);
+            string a = Path.Combine(dir, "A"), b = Path.Combine(dir, "B");
+            using (var socat = Process.Start("socat", $"pty,raw,echo=0,link={a} pty,raw,echo=0,link={b}"))
+            {
+                try
+                {
+                    PumpUntil(() => File.Exists(a) && File.Exists(b));
+                    using (var other = new FileStream(b, FileMode.Open, FileAccess.Read))
+                    {
+                        Find<ComboBox>("comCihazTip").SelectedItem = "Kart";
+                        Find<ComboBox>("comCihazVersion").SelectedItem = "KartRaltevexV24";
+                        Find<ComboBox>("txtIpAddress").Text = a;
+                        Click("btnBaglan");
+                        Click("btnRoleCek");
+                        var read = Task.Run(() => other.ReadByte());
+                        Assert.True(read.Wait(5000), "nothing arrived at the pty");
+                        Assert.Equal(64, read.Result);
+                        Click("btnBaglan");
+                    }
+                }
+                finally { socat.Kill(); Directory.Delete(dir, true); }
+            }
+        }
+
+        [Fact]
+        public void UdpListenListsAnnouncementsUntilStopped()
+        {
+            Click("button3");
+            PumpUntil(() => Log.Contains("UDP dinleme başlatıldı"));
+            using (var sender = new UdpClient())
+            {
+                Action<string> send = text => sender.Send(Encoding.UTF8.GetBytes(text), text.Length, "127.0.0.1", 55550);
+                send("RFID_DEVICE:Board1:10.55.0.9");
+                PumpUntil(() => Find<ListBox>("listBox1").Items.Cast<string>()
+                    .Any(i => i.StartsWith("Cihaz bulundu: DisplayName = Board1, IP = 10.55.0.9")));
+                send("RFID_DEVICE:x");
+                PumpUntil(() => Log.Contains("Hata: Mesaj formatı eksik!"));
+
+                Click("button4");
+                send("last");
+                PumpUntil(() => Log.Contains("Ham mesaj: last"));
+                send("after");
+                Thread.Sleep(300);
+                Application.DoEvents();
+                Assert.DoesNotContain("Ham mesaj: after", Log);
+            }
         }
     }
 }
