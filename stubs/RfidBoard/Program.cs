@@ -10,12 +10,13 @@ using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
 using Makaretu.Dns;
+using RfidReader;
 
 namespace RfidBoard
 {
     static class Program
     {
-        const int UdpPort = 55550, TcpPort = 55555;
+        const int UdpPort = RfidNetworkConfigurator.UdpPort, TcpPort = RfidNetworkConfigurator.TcpPort;
         static readonly string[] InfoFields = { "mac", "ip", "sn", "gw", "dns", "dns2", "dhcp", "name", "id", "ver", "model", "hb" };
         static readonly Dictionary<string, string> Start = new Dictionary<string, string>
         {
@@ -35,7 +36,7 @@ namespace RfidBoard
                 if (!Start.ContainsKey(key)) { Console.Error.WriteLine("unknown option " + args[i]); Environment.Exit(2); }
                 Start[key] = args[i + 1];
             }
-            Start["mac"] = NormalizeMac(Start["mac"]);
+            Start["mac"] = RfidNetworkConfigurator.NormalizeMac(Start["mac"]);
             config = new Dictionary<string, string>(Start);
 
             udp = new UdpClient();
@@ -64,9 +65,6 @@ namespace RfidBoard
 
         static void Log(string text) => Console.WriteLine($"{DateTime.Now:HH:mm:ss.fff} {text}");
 
-        static string NormalizeMac(string mac) =>
-            new string(mac.Where(Uri.IsHexDigit).Select(char.ToUpperInvariant).Take(12).ToArray());
-
         static string Reply(string head)
         {
             lock (config) return head + string.Concat(InfoFields.Select(f => "|" + f + "=" + config[f]));
@@ -94,12 +92,11 @@ namespace RfidBoard
             {
                 var result = await udp.ReceiveAsync();
                 string message = Encoding.ASCII.GetString(result.Buffer).Trim();
-                string[] parts = message.Split('|');
-                var f = parts.Skip(1).Where(p => p.IndexOf('=') > 0)
-                    .ToDictionary(p => p.Substring(0, p.IndexOf('=')).Trim().ToLowerInvariant(), p => p.Substring(p.IndexOf('=') + 1).Trim());
+                string head = message.Split('|')[0].ToUpperInvariant();
+                var f = RfidNetworkConfigurator.ParseFields(message);
                 f.TryGetValue("mac", out string mac);
-                bool forMe = NormalizeMac(mac ?? "") == config["mac"];
-                switch (parts[0].ToUpperInvariant())
+                bool forMe = RfidNetworkConfigurator.NormalizeMac(mac) == config["mac"];
+                switch (head)
                 {
                     case "SOLVEREN_SEARCH":
                         Log($"UDP search from {result.RemoteEndPoint}: {message}");
@@ -109,11 +106,11 @@ namespace RfidBoard
                     case "SOLVEREN_RESET":
                         if (!forMe) break;
                         Log($"UDP from {result.RemoteEndPoint}: {message}");
-                        string outcome = KeyOk(f.TryGetValue("key", out string key) ? key : "") ? "ok" : "badkey";
-                        if (outcome == "ok" && parts[0].Equals("SOLVEREN_SET", StringComparison.OrdinalIgnoreCase))
+                        string outcome = KeyOk(RfidNetworkConfigurator.GetField(f, "key")) ? "ok" : "badkey";
+                        if (outcome == "ok" && head == "SOLVEREN_SET")
                             lock (config)
-                                foreach (var kv in f)
-                                    if (kv.Key != "mac" && kv.Key != "key" && config.ContainsKey(kv.Key)) config[kv.Key] = kv.Value;
+                                foreach (string field in InfoFields)
+                                    if (field != "mac" && f.TryGetValue(field, out string value)) config[field] = value;
                         Broadcast($"SOLVEREN_SETACK|mac={config["mac"]}|result={outcome}");
                         break;
                 }
