@@ -39,7 +39,8 @@ namespace RfidTools.Tests
 
         protected string Log => Find<RichTextBox>("richTextBox1").Text;
 
-        protected void PumpUntil(Func<bool> done, int ms = 8000)
+        // Runs the message loop until done or ms have passed; returns done().
+        protected static bool Pump(Func<bool> done, int ms)
         {
             var end = DateTime.UtcNow.AddMilliseconds(ms);
             while (!done() && DateTime.UtcNow < end)
@@ -47,8 +48,10 @@ namespace RfidTools.Tests
                 Application.DoEvents();
                 Thread.Sleep(20);
             }
-            Assert.True(done(), "timed out; log:\n" + Log);
+            return done();
         }
+
+        protected void PumpUntil(Func<bool> done, int ms = 8000) => Assert.True(Pump(done, ms), "timed out; log:\n" + Log);
 
         public virtual void Dispose()
         {
@@ -184,9 +187,7 @@ namespace RfidTools.Tests
             Assert.Equal(new byte[] { 66, 244, 1 }, Receive(3));
             Assert.Equal("2", Find<Label>("txtRoleTekrarSayisi").Text);
             Click("btnStop");
-            var end = DateTime.UtcNow.AddMilliseconds(1800);
-            while (DateTime.UtcNow < end) { Application.DoEvents(); Thread.Sleep(20); }
-            Assert.Equal(0, peer.Available);
+            Assert.False(Pump(() => peer.Available > 0, 1800));
             Click("btnBaglan");
         }
 
@@ -275,9 +276,7 @@ namespace RfidTools.Tests
                 send("last");
                 PumpUntil(() => Log.Contains("Ham mesaj: last"));
                 send("after");
-                Thread.Sleep(300);
-                Application.DoEvents();
-                Assert.DoesNotContain("Ham mesaj: after", Log);
+                Assert.False(Pump(() => Log.Contains("Ham mesaj: after"), 300));
             }
         }
     }
