@@ -131,12 +131,28 @@ namespace RfidTools.Tests
             return data;
         }
 
+        // Tells whether the thread that writes to the console (the reader thread, "Received: n") is a
+        // background thread, which ends with the program when its window is closed.
+        sealed class ConsoleThreadProbe : StringWriter
+        {
+            public bool? Background;
+            public override void WriteLine(string format, object arg0) => Background = Thread.CurrentThread.IsBackground;
+        }
+
         [Fact]
         public void ConnectLogsReaderTextOnceAndCloses()
         {
             Connect();
-            peer.GetStream().Write(Encoding.ASCII.GetBytes("PUSHED99"), 0, 8);
-            PumpUntil(() => Log.Contains("PUSHED99"));
+            var console = Console.Out;
+            var probe = new ConsoleThreadProbe();
+            Console.SetOut(probe);
+            try
+            {
+                peer.GetStream().Write(Encoding.ASCII.GetBytes("PUSHED99"), 0, 8);
+                PumpUntil(() => Log.Contains("PUSHED99"));
+            }
+            finally { Console.SetOut(console); }
+            Assert.True(probe.Background, "the reader thread would keep the program running after its window closes");
             Application.DoEvents();
             Assert.Matches(@"^[\d.]+ [\d:]+ : PUSHED99\s*$", Log.Split('\n').Single(line => line.Contains("PUSHED99")));
 
@@ -147,6 +163,36 @@ namespace RfidTools.Tests
 
             Click("btnRoleCek");
             Assert.Contains("Write atlandı: bağlantı yok", Log);
+
+            // Connecting again starts the handshake again, although it still runs from before.
+            peer.Close();
+            Connect();
+            Click("btnBaglan");
+        }
+
+        [Fact]
+        public void FailedPingReconnectsAndLogsEachReadAlone()
+        {
+            // A reader found by the startup search would take over the address box.
+            PumpUntil(() => Log.Contains("-----arama bitti------"));
+            Connect();
+            var address = Find<ComboBox>("txtIpAddress");
+            var log = Find<RichTextBox>("richTextBox1");
+            // 192.0.2.1 (a documentation address) never answers, so the ping after 5 s without data
+            // fails; the reconnect that follows pings and connects to 127.0.0.1 again.
+            address.Text = "192.0.2.1";
+            log.TextChanged += (s, e) => { if (log.Text.Contains("Connection refused")) address.Text = "127.0.0.1"; };
+            PumpUntil(() => listener.Pending(), 20000);
+            peer.Close();
+            peer = listener.AcceptTcpClient();
+
+            peer.GetStream().Write(Encoding.ASCII.GetBytes("AB"), 0, 2);
+            PumpUntil(() => Log.Contains("AB"));
+            peer.GetStream().Write(Encoding.ASCII.GetBytes("CD"), 0, 2);
+            PumpUntil(() => Log.Contains("CD"));
+            Application.DoEvents();
+            Assert.Matches(@"^[\d.]+ [\d:]+ : CD\s*$", Log.Split('\n').Single(line => line.Contains("CD")));
+            Click("btnBaglan");
         }
 
         [Fact]
@@ -157,6 +203,10 @@ namespace RfidTools.Tests
             Assert.Equal("1", Find<Label>("lblTimerCount").Text);
             Assert.Equal(new byte[] { 0x99 }, Receive(1));
             Assert.Equal("2", Find<Label>("lblTimerCount").Text);
+
+            Click("button2");
+            Assert.Equal("HandShake Başlat", Find<Button>("button2").Text);
+            Assert.False(Pump(() => peer.Available > 0, 700), "the handshake went on after it was stopped");
             Click("btnBaglan");
         }
 
@@ -251,6 +301,8 @@ namespace RfidTools.Tests
                         var read = Task.Run(() => other.ReadByte());
                         Assert.True(read.Wait(5000), "nothing arrived at the pty");
                         Assert.Equal(64, read.Result);
+                        Click("btnKartOku");
+                        Assert.Contains("Kart okuma atlandı: TCP bağlantısı yok", Log);
                         Click("btnBaglan");
                     }
                 }

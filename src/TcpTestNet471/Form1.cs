@@ -108,6 +108,7 @@ namespace TcpTestNet471
             catch (Exception ex)
             {
                 // The button is re-enabled on failure as well, so a new search can be started.
+                AddMessage("Hata: " + ex.Message);
                 btnSearchDevice.Enabled = true;
             }
             btnSearchDevice.Enabled = true;
@@ -284,8 +285,10 @@ namespace TcpTestNet471
                 BtnStatus(true);
                 // The thread argument is passed, but the loop works on the tcpClient and stream
                 // fields. Bağlantıyı Kapat closes the stream under the loop; the ObjectDisposedException
-                // that follows ends the thread.
+                // that follows ends the thread. As a background thread it, and the reconnect loop it
+                // runs, end with the program when the window is closed.
                 Thread thread = new Thread(a => { try { ReadResponse2(a); } catch (ObjectDisposedException) { } });
+                thread.IsBackground = true;
                 thread.Start(tcpClient);
                 AddMessage(string.Format("Connected to: {0}-{1}:{2}\r\n", comCihazTip.Text, txtIpAddress.Text, port));
                 btnBaglan.Text = "Bağlantıyı Kapat";
@@ -293,7 +296,9 @@ namespace TcpTestNet471
                 this.panel1.Enabled = button2.Enabled = this.txtOtoSorgu.Enabled = txtOtoSorguSuresi.Enabled = true;
                 // PerformClick raises Click only when the button can be selected. So panel1 and
                 // button2 must be enabled on the line above before this call starts the handshake
-                // timer.
+                // timer. A handshake still running from before is stopped first, as a click on a
+                // running handshake stops it.
+                timer1.Stop();
                 button2.PerformClick();
             }
             else if (comCihazTip.Text == "Karekod")
@@ -348,11 +353,11 @@ namespace TcpTestNet471
             }
         }
 
-        void port_DataReceived(object sender, SerialDataReceivedEventArgs e)  //sadece qrmode için
+        void port_DataReceived(object sender, SerialDataReceivedEventArgs e)  //qrmode ve KartRaltevexV2sorgusuz için
         {
             SerialPort spL = sender as SerialPort;
             string strTemp = "";
-            if (comCihazVersion.Text == "V2")
+            if (comCihazVersion.Text == "V2" || comCihazVersion.Text == "KartRaltevexV2sorgusuz")
             {
                 // Takes only the bytes already buffered. A frame split across two events is logged
                 // as two messages.
@@ -398,8 +403,10 @@ namespace TcpTestNet471
                 stream = tcpClient.GetStream();
                 stream.ReadTimeout = 2000;
                 // After a reconnect, ReadResponse does the reading. It closes the connection after
-                // one failed ping and does not start another reconnect.
-                Thread thread = new Thread(new ParameterizedThreadStart(ReadResponse));
+                // one failed ping and does not start another reconnect. Like the first reader, it
+                // ends when Bağlantıyı Kapat closes the stream, and with the program.
+                Thread thread = new Thread(a => { try { ReadResponse(a); } catch (ObjectDisposedException) { } });
+                thread.IsBackground = true;
                 thread.Start(tcpClient);
 
                 BtnStatus(true);
@@ -408,6 +415,8 @@ namespace TcpTestNet471
             }
             catch (Exception)
             {
+                // A connect that failed leaves no open socket behind for the next attempt.
+                tcpClient?.Close();
                 return false;
             }
         }
@@ -426,13 +435,15 @@ namespace TcpTestNet471
                     {
                         Byte[] response = new Byte[1024];
 
-                        stream.Read(response, 0, 1024);
+                        // Only the bytes read are decoded, and each read is logged on its own.
+                        int bytesRead = stream.Read(response, 0, 1024);
                         Char[] responseToChars = new Char[1024];
                         ASCIIEncoding ascii = new ASCIIEncoding();
-                        ascii.GetDecoder().GetChars(response, 0, 1024, responseToChars, 0);
+                        ascii.GetDecoder().GetChars(response, 0, bytesRead, responseToChars, 0);
 
-                        stringBuilder.Append(responseToChars);
+                        stringBuilder.Append(responseToChars, 0, bytesRead);
                         AddMessage(stringBuilder.ToString());
+                        stringBuilder.Clear();
                     }
                 }
                 else
@@ -572,7 +583,7 @@ namespace TcpTestNet471
                 int adet = 1;
 
                 if (!string.IsNullOrWhiteSpace(txtSesSayisi.Text))
-                    if(int.TryParse(txtSesSayisi.Text, out adet))
+                    if(int.TryParse(txtSesSayisi.Text, out adet) && adet >= 0)
                     {
                         if (adet > 10)
                         {
@@ -590,8 +601,8 @@ namespace TcpTestNet471
 
                 if (comCihazTip.Text == "RaltevexSorgusuzTcp")
                 {
-                    // Counts above 10 are refused before this. Convert.ToByte then fits the count
-                    // into the second byte. A count of 3 sends {113, 3}.
+                    // Counts above 10 and below 0 are refused before this. Convert.ToByte then fits
+                    // the count into the second byte. A count of 3 sends {113, 3}.
                     byte[] komut = new byte[2] { 113, Convert.ToByte(adet) };
                     StreamWrite(komut);
                     AddMessage("Ses Çaldı\n");
@@ -621,6 +632,7 @@ namespace TcpTestNet471
             }
             catch (System.IO.IOException ioEx)
             {
+                AddMessage("Hata: " + ioEx.Message);
             }
         }
 
@@ -814,6 +826,12 @@ namespace TcpTestNet471
 
         private void btnKartOku_Click(object sender, EventArgs e) //(tag okuyicisi icin)
         {
+            // Cards are read over TCP only; serial readers have no read command.
+            if (tcpClient == null || !tcpClient.Connected)
+            {
+                AddMessage("Kart okuma atlandı: TCP bağlantısı yok\n");
+                return;
+            }
 
             byte[] buffer = new byte[1] { 80 };
             tcpClient.Client.Send(buffer);
@@ -833,12 +851,12 @@ namespace TcpTestNet471
             {
                 Byte[] response = new Byte[128];
 
-                stream.Read(response, 0, 128);
+                int bytesRead = stream.Read(response, 0, 128);
                 Char[] responseToChars = new Char[128];
                 ASCIIEncoding ascii = new ASCIIEncoding();
-                ascii.GetDecoder().GetChars(response, 0, 128, responseToChars, 0);
+                ascii.GetDecoder().GetChars(response, 0, bytesRead, responseToChars, 0);
 
-                stringBuilder.Append(responseToChars);
+                stringBuilder.Append(responseToChars, 0, bytesRead);
                 AddMessage(stringBuilder.ToString());
                 stringBuilder.Clear();
             }
@@ -859,6 +877,14 @@ namespace TcpTestNet471
         //Sorgu gondermeyenlerde
         private void button2_Click(object sender, EventArgs e) //handshake
         {
+            // A click while the handshake runs stops it.
+            if (timer1.Enabled)
+            {
+                timer1.Stop();
+                button2.Text = "HandShake Başlat";
+                return;
+            }
+
             // The interval is in milliseconds; the default 15000 is 15 s. int.Parse throws on text
             // that is not a number. The timer rejects values below 1.
             timer1.Interval = int.Parse(txtOtoSorguSuresi.Text);
