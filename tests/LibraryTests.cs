@@ -152,6 +152,15 @@ namespace RfidTools.Tests
         }
 
         [Fact]
+        public async Task TcpCommandToUnreachableBoardEndsAtTimeout()
+        {
+            // 192.0.2.1 (a documentation address) is routed to the board-side namespace, which drops it.
+            var read = RfidNetworkConfigurator.ReadConfigAsync("192.0.2.1", 500);
+            Assert.Same(read, await Task.WhenAny(read, Task.Delay(5000)));
+            await Assert.ThrowsAnyAsync<OperationCanceledException>(() => read);
+        }
+
+        [Fact]
         public async Task SeparatorsInNameCannotBreakFraming()
         {
             var board = TcpBoard("OK|DHCP");

@@ -341,11 +341,11 @@ namespace RfidReader
 
             string payload =
                 "STATIC|" +
-                newIp + "|" +
-                subnet + "|" +
-                gateway + "|" +
-                dns1 + "|" +
-                dns2 + "|" +
+                SafeText(newIp) + "|" +
+                SafeText(subnet) + "|" +
+                SafeText(gateway) + "|" +
+                SafeText(dns1) + "|" +
+                SafeText(dns2) + "|" +
                 SafeText(deviceName) + "|" +
                 SafeText(NormalizeId(id)) + "|" +
                 SafeText(configKey);
@@ -389,8 +389,12 @@ namespace RfidReader
             using (var cts = new CancellationTokenSource(timeoutMs))
             {
                 // IPAddress.Parse throws for text that is not an address, before any connection is
-                // attempted.
-                await client.ConnectAsync(IPAddress.Parse(deviceIp), TcpPort);
+                // attempted. The connect takes no token, so it is given up, with the same
+                // OperationCanceledException as a late read, once the timeout ends first.
+                Task connect = client.ConnectAsync(IPAddress.Parse(deviceIp), TcpPort);
+                await Task.WhenAny(connect, Task.Delay(Timeout.Infinite, cts.Token));
+                cts.Token.ThrowIfCancellationRequested();
+                await connect;
                 client.ReceiveTimeout = timeoutMs;
                 client.SendTimeout = timeoutMs;
 
