@@ -178,11 +178,11 @@ namespace RfidTools.Tests
             Connect();
             var address = Find<ComboBox>("txtIpAddress");
             var log = Find<RichTextBox>("richTextBox1");
-            // 192.0.2.1 (a documentation address) never answers, so the ping after 5 s without data
-            // fails; the reconnect that follows pings and connects to 127.0.0.1 again.
-            address.Text = "192.0.2.1";
+            // A name that does not resolve (.invalid) makes the ping after 5 s without data fail; the
+            // reconnect that follows pings and connects to 127.0.0.1 again.
+            address.Text = "no-such-reader.invalid";
             log.TextChanged += (s, e) => { if (log.Text.Contains("Connection refused")) address.Text = "127.0.0.1"; };
-            PumpUntil(() => listener.Pending(), 20000);
+            PumpUntil(() => listener.Pending(), 30000);
             peer.Close();
             peer = listener.AcceptTcpClient();
 

@@ -455,8 +455,11 @@ namespace TcpTestNet471
                         Ping pingSender = new Ping();
                         PingReply reply;
 
-                        reply = pingSender.Send(txtIpAddress.Text);
-                        if (reply.Status != IPStatus.Success)
+                        // A host name that no longer resolves makes Send throw; that counts as a
+                        // failed ping, not as the end of the reader thread.
+                        try { reply = pingSender.Send(txtIpAddress.Text); }
+                        catch (Exception) { reply = null; }
+                        if (reply == null || reply.Status != IPStatus.Success)
                         {
                             AddMessage("Connection refused\n");
                             timeout = true;
@@ -512,8 +515,11 @@ namespace TcpTestNet471
                         Ping pingSender = new Ping();
                         PingReply reply;
 
-                        reply = pingSender.Send(txtIpAddress.Text);
-                        if (reply.Status != IPStatus.Success)
+                        // A host name that no longer resolves makes Send throw; that counts as a
+                        // failed ping, not as the end of the reader thread.
+                        try { reply = pingSender.Send(txtIpAddress.Text); }
+                        catch (Exception) { reply = null; }
+                        if (reply == null || reply.Status != IPStatus.Success)
                         {
                             AddMessage("Connection refused\n");
                             timeout = true;
