@@ -219,8 +219,8 @@ namespace RfidReader
             {
                 // An IP-only reply is dropped when a MAC-keyed entry already has that IP. Among
                 // IP-only replies, the first one for an IP is kept.
-                foreach (var etablishedDevice in devices.Values)
-                    if (!string.IsNullOrEmpty(etablishedDevice.MacAddress) && etablishedDevice.IpAddress == info.IpAddress)
+                foreach (var establishedDevice in devices.Values)
+                    if (!string.IsNullOrEmpty(establishedDevice.MacAddress) && establishedDevice.IpAddress == info.IpAddress)
                         return;
                 if (!string.IsNullOrEmpty(info.IpAddress) && !devices.ContainsKey(info.IpAddress))
                     devices[info.IpAddress] = info;
