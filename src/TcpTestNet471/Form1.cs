@@ -60,9 +60,9 @@ namespace TcpTestNet471
 
             this.txtIpAddress.Items.Clear();
             string[] ports = SerialPort.GetPortNames();
-            foreach (string dd in ports)
+            foreach (string portName in ports)
             {
-                this.txtIpAddress.Items.Add(dd);
+                this.txtIpAddress.Items.Add(portName);
             }
 
             // With no serial ports, the box keeps its designer default text.
@@ -690,12 +690,12 @@ namespace TcpTestNet471
         {
             if (comCihazTip.Text == "RaltevexSorgusuzTcp")
             {
-                int i = int.Parse(txtRoleOponWaitMs.Text.Trim());
+                int waitMs = int.Parse(txtRoleOponWaitMs.Text.Trim());
                 // The wait time goes out low byte first in the last two bytes. For 500 ms (0x01F4)
                 // the command is {66, 244, 1}. Only the low 16 bits are kept, so values above
                 // 65535 wrap.
-                byte b0 = (byte)(i & 0xFF);
-                byte b1 = (byte)((i >> 8) & 0xFF);
+                byte b0 = (byte)(waitMs & 0xFF);
+                byte b1 = (byte)((waitMs >> 8) & 0xFF);
                 byte[] komut = new byte[3] { 66, b0, b1 }; //en son iki byte zaman için
                 StreamWrite(komut);
                 AddMessage("Role Çek Bırak\n");
@@ -712,21 +712,21 @@ namespace TcpTestNet471
                 int.TryParse(txtRoleTekrar.Text, out adet);
                 if (adet > 0)
                 {
-                    int msTempTic = int.Parse(txtRoleOponWaitMs.Text.Trim());
+                    int waitMs = int.Parse(txtRoleOponWaitMs.Text.Trim());
 
                     // KartV3 takes the wait time high byte first, after the letter 'I'. For 500 ms
                     // the command is {'I', 1, 244}. The casts keep only the low 8 bits of each
                     // shift. Nothing is sent unless the repeat count is above zero.
-                    byte[] msg = new byte[3] { (byte)'I', (byte)(msTempTic >> 8), (byte)(msTempTic) }; //milisaniye bilgisi gönder
+                    byte[] msg = new byte[3] { (byte)'I', (byte)(waitMs >> 8), (byte)waitMs }; //milisaniye bilgisi gönder
 
                     port.Write(msg, 0, msg.Length);
                 }
             }
             else if (comCihazTip.Text.StartsWith("Kart") && comCihazVersion.Text == "KartRaltevexV24")
             {
-                int i = int.Parse(txtRoleOponWaitMs.Text.Trim());
-                byte b0 = (byte)(i & 0xFF);
-                byte b1 = (byte)((i >> 8) & 0xFF);
+                int waitMs = int.Parse(txtRoleOponWaitMs.Text.Trim());
+                byte b0 = (byte)(waitMs & 0xFF);
+                byte b1 = (byte)((waitMs >> 8) & 0xFF);
                 byte[] komut = new byte[3] { 66, b0, b1 };
                 port.Write(komut, 0, komut.Length);
                 AddMessage("Role Çek Bırak");
@@ -824,9 +824,9 @@ namespace TcpTestNet471
 
             this.txtIpAddress.Items.Clear();
             string[] ports = SerialPort.GetPortNames();
-            foreach (string dd in ports)
+            foreach (string portName in ports)
             {
-                this.txtIpAddress.Items.Add(dd);
+                this.txtIpAddress.Items.Add(portName);
             }
         }
 
