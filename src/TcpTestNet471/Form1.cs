@@ -423,7 +423,6 @@ namespace TcpTestNet471
 
         private void ReadResponse(Object arg)
         {
-            StringBuilder stringBuilder = new StringBuilder(); ;
             bool timeout = false;
             DateTime dt = DateTime.Now;
             while (tcpClient.Connected && !timeout)
@@ -441,9 +440,7 @@ namespace TcpTestNet471
                         ASCIIEncoding ascii = new ASCIIEncoding();
                         ascii.GetDecoder().GetChars(response, 0, bytesRead, responseToChars, 0);
 
-                        stringBuilder.Append(responseToChars, 0, bytesRead);
-                        AddMessage(stringBuilder.ToString());
-                        stringBuilder.Clear();
+                        AddMessage(new string(responseToChars, 0, bytesRead));
                     }
                 }
                 else
@@ -482,7 +479,6 @@ namespace TcpTestNet471
 
         private void ReadResponse2(Object arg)
         {
-            StringBuilder stringBuilder = new StringBuilder();
             bool timeout = false;
             DateTime dt = DateTime.Now;
             while (tcpClient.Connected && !timeout)
@@ -505,7 +501,6 @@ namespace TcpTestNet471
                             string data = System.Text.Encoding.ASCII.GetString(response, 0, bytesRead);
                             AddMessage(data);
                         }
-                        stringBuilder.Clear();
                     }
                 }
                 else
@@ -851,7 +846,6 @@ namespace TcpTestNet471
                 AddMessage(Encoding.ASCII.GetString(dataBuffer, 0, bytesRead));
             }
 
-            StringBuilder stringBuilder = new StringBuilder();
             // Reads in 128-byte chunks and logs each chunk as soon as it is read.
             while (stream.DataAvailable)
             {
@@ -862,9 +856,7 @@ namespace TcpTestNet471
                 ASCIIEncoding ascii = new ASCIIEncoding();
                 ascii.GetDecoder().GetChars(response, 0, bytesRead, responseToChars, 0);
 
-                stringBuilder.Append(responseToChars, 0, bytesRead);
-                AddMessage(stringBuilder.ToString());
-                stringBuilder.Clear();
+                AddMessage(new string(responseToChars, 0, bytesRead));
             }
         }
 
