@@ -1,7 +1,12 @@
 using System;
+using System.Diagnostics;
+using System.IO;
 using System.Linq;
 using System.Net;
+using System.Net.Sockets;
+using System.Text;
 using System.Threading;
+using System.Threading.Tasks;
 using System.Windows.Forms;
 using Makaretu.Dns;
 using TcpTestNet471;
@@ -98,15 +103,6 @@ namespace RfidTools.Tests
             Assert.Equal("127.0.0.1", Find<ComboBox>("txtIpAddress").Text);
         }
     }
-}
-
-namespace RfidTools.Tests
-{
-    using System.Diagnostics;
-    using System.IO;
-    using System.Net.Sockets;
-    using System.Text;
-    using System.Threading.Tasks;
 
     // Form1 connected over TCP to a reader peer on 127.0.0.1:55555.
     public class FormTcpTests : FormTestBase
