@@ -18,7 +18,7 @@ namespace RfidBoard
     {
         const int UdpPort = RfidNetworkConfigurator.UdpPort, TcpPort = RfidNetworkConfigurator.TcpPort;
         static readonly string[] InfoFields = { "mac", "ip", "sn", "gw", "dns", "dns2", "dhcp", "name", "id", "ver", "model", "hb" };
-        static readonly Dictionary<string, string> Start = new Dictionary<string, string>
+        static readonly Dictionary<string, string> StartValues = new Dictionary<string, string>
         {
             ["mac"] = "02:00:00:00:00:01", ["ip"] = "10.55.0.2", ["sn"] = "255.255.255.0", ["gw"] = "10.55.0.1",
             ["dns"] = "10.55.0.1", ["dns2"] = "0.0.0.0", ["dhcp"] = "0", ["name"] = "Board1", ["id"] = "1",
@@ -33,11 +33,11 @@ namespace RfidBoard
             for (int i = 0; i + 1 < args.Length; i += 2)
             {
                 string key = args[i].TrimStart('-').ToLowerInvariant();
-                if (!Start.ContainsKey(key)) { Console.Error.WriteLine("unknown option " + args[i]); Environment.Exit(2); }
-                Start[key] = args[i + 1];
+                if (!StartValues.ContainsKey(key)) { Console.Error.WriteLine("unknown option " + args[i]); Environment.Exit(2); }
+                StartValues[key] = args[i + 1];
             }
-            Start["mac"] = RfidNetworkConfigurator.NormalizeMac(Start["mac"]);
-            config = new Dictionary<string, string>(Start);
+            StartValues["mac"] = RfidNetworkConfigurator.NormalizeMac(StartValues["mac"]);
+            config = new Dictionary<string, string>(StartValues);
 
             udp = new UdpClient();
             udp.Client.SetSocketOption(SocketOptionLevel.Socket, SocketOptionName.ReuseAddress, true);
@@ -52,9 +52,9 @@ namespace RfidBoard
 
             var mdns = new MulticastService();
             var sd = new ServiceDiscovery(mdns);
-            sd.Advertise(new ServiceProfile(Start["name"], "_raltevex._tcp", TcpPort, new[] { IPAddress.Parse(Start["ip"]) }));
+            sd.Advertise(new ServiceProfile(StartValues["name"], "_raltevex._tcp", TcpPort, new[] { IPAddress.Parse(StartValues["ip"]) }));
             mdns.Start();
-            Log($"board {Start["name"]} mac={Start["mac"]} ip={Start["ip"]}: UDP {UdpPort}, TCP {TcpPort}, mDNS _raltevex._tcp");
+            Log($"board {StartValues["name"]} mac={StartValues["mac"]} ip={StartValues["ip"]}: UDP {UdpPort}, TCP {TcpPort}, mDNS _raltevex._tcp");
 
             // Each line typed here goes to the connected clients as a card read.
             string line;
@@ -169,7 +169,7 @@ namespace RfidBoard
                 case 0xA0: return Reply("CFG");
                 case 0xA2:
                     if (!KeyOk(text.Trim())) return "ERR|key";
-                    lock (config) foreach (var kv in Start) config[kv.Key] = kv.Value;
+                    lock (config) foreach (var kv in StartValues) config[kv.Key] = kv.Value;
                     return "OK|cleared";
                 case 0xA1:
                     string[] p = text.Trim().Split('|');
